@@ -144,29 +144,6 @@ namespace EllaTec
 			return false;
         }
 
-
-        /// <summary>
-        /// Explodes recursively, expanding only objects whose exact type is BlockReference.
-        /// </summary>
-        private List<DBObject> FullExplode(Autodesk.AutoCAD.DatabaseServices.Entity ent)
-        {
-			List<DBObject> ents = new List<DBObject>();
-			DBObjectCollection dbobjs = new DBObjectCollection();
-			ent.Explode(dbobjs);
-			foreach (Autodesk.AutoCAD.DatabaseServices.Entity tmp in dbobjs)
-			{
-				if (tmp.GetType() == typeof(BlockReference))
-				{
-					ents.AddRange(FullExplode(tmp));
-				}
-				else
-				{
-					ents.Add(tmp);
-				}
-			}
-			return ents;
-		}
-		
         #endregion
 	}
 }
