@@ -9,7 +9,8 @@ namespace EllaTec
     /// </summary>
     public class RibbonCommandHandler : ICommand
     {
-        public event EventHandler CanExecuteChanged;
+        // 按钮总是可用，不会触发此事件
+        public event EventHandler CanExecuteChanged { add { } remove { } }
 
         public bool CanExecute(object parameter)
         {

@@ -37,11 +37,7 @@ namespace Autodesk.AutoCAD.ApplicationServices
     }
     public delegate void CommandEventHandler(object sender, CommandEventArgs e);
 
-    public class DocumentCollectionEventArgs : EventArgs
-    {
-        internal DocumentCollectionEventArgs(Document document) { Document = document; }
-        public Document Document { get; private set; }
-    }
+    public class DocumentCollectionEventArgs : EventArgs { }
     public delegate void DocumentCollectionEventHandler(object sender, DocumentCollectionEventArgs e);
 
     public class DocumentCollection
@@ -58,7 +54,7 @@ namespace Autodesk.AutoCAD.ApplicationServices
                 m_activeDoc = value;
                 if (null != DocumentActivated)
                 {
-                    DocumentActivated(this, new DocumentCollectionEventArgs(value));
+                    DocumentActivated(this, new DocumentCollectionEventArgs());
                 }
             }
         }

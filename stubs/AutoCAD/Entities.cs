@@ -212,19 +212,17 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
     public enum SubentityType { Null = 0, Face = 1, Edge = 2, Vertex = 3 }
 
+    // The plug-in names whole objects only (SubentityType.Null), so a path keeps just its objects.
     public struct SubentityId
     {
-        public SubentityId(SubentityType type, IntPtr index) : this() { Type = type; IndexPtr = index; }
-        public SubentityType Type { get; private set; }
-        public IntPtr IndexPtr { get; private set; }
+        public SubentityId(SubentityType type, IntPtr index) { }
     }
 
     public struct FullSubentityPath
     {
         private readonly ObjectId[] m_ids;
 
-        public FullSubentityPath(ObjectId[] objectIds, SubentityId subentityId) : this() { m_ids = objectIds; SubentId = subentityId; }
-        public SubentityId SubentId { get; private set; }
+        public FullSubentityPath(ObjectId[] objectIds, SubentityId subentityId) { m_ids = objectIds; }
         public ObjectId[] GetObjectIds() { return m_ids; }
     }
 
