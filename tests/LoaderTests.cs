@@ -7,7 +7,6 @@ using Autodesk.AutoCAD.Runtime;
 using Autodesk.AutoCAD.ApplicationServices.Core;
 using DalvoVex;
 using EllaTec;
-using LBExternalApplication;
 using Microsoft.Win32;
 using Xunit;
 
