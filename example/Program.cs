@@ -16,7 +16,7 @@ namespace Example
         {
             using (RegistryKey key = Registry.CurrentUser.CreateSubKey("Software\\Draleno\\LubanTrans_Civil3D"))
             {
-                key.SetValue("Path", AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/', '\\'));
+                key.SetValue("Path", AppDomain.CurrentDomain.BaseDirectory);
             }
             Document doc = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.Open(new Database(true, false));
 
