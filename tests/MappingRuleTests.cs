@@ -50,6 +50,8 @@ namespace Tests
             Assert.Equal("-0+250.500", Attribute(element, "起始桩号"));
             Assert.Equal("0+749.500", Attribute(element, "终止桩号"));
             Assert.Equal("路线1", element.m_sCompName);
+            // The polyline the host adds for the alignment's path doesn't stay in the drawing.
+            Assert.Empty(CExportToPds.GetInstance().GetObjectIdsAtLayer("0"));
         }
 
         [Fact]
@@ -83,10 +85,10 @@ namespace Tests
             CComponentElement element = Map(solid, true);
 
             Assert.Equal(new byte[] { 0, 0, 200 }, new[] { element.m_bypeRed, element.m_bypeGreen, element.m_bypeBlue });
-            Assert.Equal("1500.000", Attribute(element, "宽度"));
-            Assert.Equal("800.000", Attribute(element, "深度"));
-            Assert.Equal("300.000", Attribute(element, "高度"));
-            Assert.Equal("360000000.00", Attribute(element, "体积"));
+            Assert.Equal("1.500", Attribute(element, "宽度"));
+            Assert.Equal("0.800", Attribute(element, "深度"));
+            Assert.Equal("0.300", Attribute(element, "高度"));
+            Assert.Equal("0.36", Attribute(element, "体积"));
         }
 
         [Fact]

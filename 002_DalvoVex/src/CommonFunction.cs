@@ -23,6 +23,7 @@ namespace DalvoVex
                 return false;
             }
             sPath = key.GetValue("Path") as string;
+            key.Close();
             return true;
         }
     }

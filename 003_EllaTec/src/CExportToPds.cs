@@ -260,8 +260,8 @@ namespace EllaTec
         public ArrayList GetLayerName()
         {
             ArrayList arrLayerName = new ArrayList();
-            // The using block disposes the working database object when it ends.
-            using (Database db = HostApplicationServices.WorkingDatabase)
+            // The working database belongs to the host, so it is read here and not disposed.
+            Database db = HostApplicationServices.WorkingDatabase;
             {
                 using (Transaction tr = db.TransactionManager.StartTransaction())
                 {
@@ -322,7 +322,7 @@ namespace EllaTec
                 element.m_bypeGreen = ent.Color.ColorValue.G;
                 element.m_bypeBlue = ent.Color.ColorValue.B;
 
-                Autodesk.AutoCAD.DatabaseServices.Material material = ent.Material;
+                string material = ent.Material;
 
                 DBObject material_ = m_trans.GetObject(ent.MaterialId, Autodesk.AutoCAD.DatabaseServices.OpenMode.ForRead);
 

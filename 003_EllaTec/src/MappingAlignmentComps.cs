@@ -78,9 +78,10 @@ namespace EllaTec
             //路线
             CLine line = new CLine();
             // Coordinates are divided by MILLIMETER_PER_METER before export; bulges are ratios and
-            // are kept unchanged.
+            // the normal is a unit vector, so both are kept unchanged. GetPolyline adds a new
+            // polyline to the drawing, so it is erased once it has been read.
             ObjectId objId = alignment.GetPolyline();
-            Polyline polyline = m_trans.GetObject(objId, OpenMode.ForRead) as Polyline;
+            Polyline polyline = m_trans.GetObject(objId, OpenMode.ForWrite) as Polyline;
             for (int index = 0; index < polyline.NumberOfVertices; index++)
             {
                 Point3d point = polyline.GetPoint3dAt(index);
@@ -89,8 +90,8 @@ namespace EllaTec
                 line.m_listPts.Add(new STPoint(point.X / CommonTools.MILLIMETER_PER_METER, point.Y / CommonTools.MILLIMETER_PER_METER, point.Z / CommonTools.MILLIMETER_PER_METER));
             }
 
-            line.m_Normal = new STPoint(polyline.Normal.X / CommonTools.MILLIMETER_PER_METER,
-                polyline.Normal.Y / CommonTools.MILLIMETER_PER_METER, polyline.Normal.Z / CommonTools.MILLIMETER_PER_METER);
+            line.m_Normal = new STPoint(polyline.Normal.X, polyline.Normal.Y, polyline.Normal.Z);
+            polyline.Erase();
 
             line.m_bClosedFlag = false;
 
@@ -140,6 +141,10 @@ namespace EllaTec
                         solid.m_listTexts.Add(txt);
                     }
 
+                }
+                foreach (DBObject piece in entitys)
+                {
+                    piece.Dispose();
                 }
             }
         }
@@ -204,10 +209,13 @@ namespace EllaTec
                     endFuHao = true;
                     endPos *= -1;
                 }
-                // Station format is kilometres "+" metres to 3 decimals, e.g. 12345.678 gives
-                // "12+345.678" and -250.5 gives "-0+250.500".
-                string sStartPos = ((int)(startPos / 1000.0)).ToString("f0") + "+" + (startPos % 1000).ToString("f3");
-                string sEndPos = ((int)(endPos / 1000.0)).ToString("f0") + "+" + ((endPos % 1000)).ToString("f3");
+                // Station format is kilometres "+" metres padded to 3 digits with 3 decimals, e.g.
+                // 12345.678 gives "12+345.678" and -50.5 gives "-0+050.500"; rounding comes first,
+                // so 999.9999 gives "1+000.000".
+                startPos = Math.Round(startPos, 3);
+                endPos = Math.Round(endPos, 3);
+                string sStartPos = ((int)(startPos / 1000.0)).ToString("f0") + "+" + (startPos % 1000).ToString("000.000");
+                string sEndPos = ((int)(endPos / 1000.0)).ToString("f0") + "+" + ((endPos % 1000)).ToString("000.000");
                 if (starFuHao)
                 {
                     sStartPos = "-" + sStartPos;

@@ -109,13 +109,13 @@ namespace EllaTec
 						continue;
 					}
 					string sContext = m.Contents;
-					// Everything up to the last ';' is dropped together with the final character;
+					// Everything up to the last ';' is dropped together with the closing braces;
 					// for "{\\fArial;12+00}" this keeps "12+00". With no ';' or one at index 0 the
 					// contents stay as they are.
 					int intIndex = sContext.LastIndexOf(';');
 					if (intIndex > 0)
 					{
-						sContext = sContext.Substring(intIndex + 1, sContext.Length - intIndex - 2);
+						sContext = sContext.Substring(intIndex + 1).TrimEnd('}');
 					}
 					STText text = new STText();
 					text.m_sText = sContext;

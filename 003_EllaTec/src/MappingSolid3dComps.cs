@@ -79,11 +79,10 @@ namespace EllaTec
 			}
 			if (ptMin != null && ptMax != null)
 			{
-				// The box is in metres, so multiplying by MILLIMETER_PER_METER gives drawing units
-				// again; a span of 1.5 with 1000 gives "1500.000".
-				element.AddAttribute("宽度", (Math.Abs(ptMax.m_dbX - ptMin.m_dbX) * CommonTools.MILLIMETER_PER_METER).ToString("f3"), "尺寸", "米", false);
-				element.AddAttribute("深度", (Math.Abs(ptMax.m_dbY - ptMin.m_dbY) * CommonTools.MILLIMETER_PER_METER).ToString("f3"), "尺寸", "米", false);
-				element.AddAttribute("高度", (Math.Abs(ptMax.m_dbZ - ptMin.m_dbZ) * CommonTools.MILLIMETER_PER_METER).ToString("f3"), "尺寸", "米", false);
+				// The box is already in metres, so a span of 1.5 gives "1.500".
+				element.AddAttribute("宽度", Math.Abs(ptMax.m_dbX - ptMin.m_dbX).ToString("f3"), "尺寸", "米", false);
+				element.AddAttribute("深度", Math.Abs(ptMax.m_dbY - ptMin.m_dbY).ToString("f3"), "尺寸", "米", false);
+				element.AddAttribute("高度", Math.Abs(ptMax.m_dbZ - ptMin.m_dbZ).ToString("f3"), "尺寸", "米", false);
 			}
             // Errors while reading MassProperties are ignored, so the element is still exported
             // without a volume.
@@ -92,7 +91,7 @@ namespace EllaTec
 				Solid3d solid = item as Solid3d;
 				if (null != solid && !solid.IsNull)
 				{
-					element.AddAttribute("体积", solid.MassProperties.Volume.ToString("f2"), "尺寸", "立方米", false);
+					element.AddAttribute("体积", (solid.MassProperties.Volume / Math.Pow(CommonTools.MILLIMETER_PER_METER, 3)).ToString("f2"), "尺寸", "立方米", false);
 				}
 			}
             catch (Exception)

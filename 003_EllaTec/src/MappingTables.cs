@@ -84,6 +84,10 @@ namespace EllaTec
 					dicYX.Add(p.Y, dicX);
 				}
 			}
+			foreach (DBObject piece in subs)
+			{
+				piece.Dispose();
+			}
 			//----------------------------------
 			// name
 			string sFile = null;

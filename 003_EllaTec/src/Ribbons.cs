@@ -192,13 +192,15 @@ namespace EllaTec
                         break;
 
                 }
-                // An unrecognised node only raises a message, and the null item is still added to
-                // the collection.
+                // An unrecognised node only raises a message and adds nothing to the collection.
                 if (item == null)
                 {
                     MessageBox.Show("未识别的节点" + childItem.Name); 
                 }
-                items.Add(item);
+                else
+                {
+                    items.Add(item);
+                }
 
             }
         }
@@ -261,9 +263,7 @@ namespace EllaTec
                 {
                     Autodesk.AutoCAD.ApplicationServices.Document curDoc =
                                Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument;
-                    // Runs on each activation, so a document activated several times gets several
-                    // handlers and InitRibbon runs more than once per RIBBON command. The Contains
-                    // check in InitRibbon keeps the tabs from being duplicated.
+                    // Runs on each activation; AddCommandReactor keeps one handler per document.
                     AddCommandReactor(curDoc);
                 });
         }
@@ -275,21 +275,24 @@ namespace EllaTec
                 return;
             }
 
-            cadDoc.CommandEnded += new Autodesk.AutoCAD.ApplicationServices.CommandEventHandler((object sender,Autodesk.AutoCAD.ApplicationServices.CommandEventArgs e) =>
+            cadDoc.CommandEnded -= OnCommandEnded;
+            cadDoc.CommandEnded += OnCommandEnded;
+        }
+
+        private void OnCommandEnded(object sender, Autodesk.AutoCAD.ApplicationServices.CommandEventArgs e)
+        {
+            // Both the plain and the underscore-prefixed global names are matched, since
+            // either can end the command.
+            if (e.GlobalCommandName == "RIBBON" || e.GlobalCommandName == "_RIBBON")
             {
-                // Both the plain and the underscore-prefixed global names are matched, since
-                // either can end the command.
-                if (e.GlobalCommandName == "RIBBON" || e.GlobalCommandName == "_RIBBON")
-                {
-                    InitRibbon();
-                }
-            });
+                InitRibbon();
+            }
         }
 
 
         /// <summary>
         /// Adds each registered tab once. Contains prevents duplicates on repeated calls, and
-        /// nothing is added while the ribbon control does not exist yet.
+        /// nothing is added while the ribbon control or the tab does not exist yet.
         /// </summary>
         public void InitRibbon()
         {
@@ -301,10 +304,10 @@ namespace EllaTec
             foreach (string sTab in g_tabs)
             {
                 Autodesk.Windows.RibbonTab tab = m_resourceDictionary[sTab] as Autodesk.Windows.RibbonTab;
-                if (Autodesk.Windows.ComponentManager.Ribbon != null)
+                // A tab whose key was never registered is null and is not added.
+                if (tab != null && Autodesk.Windows.ComponentManager.Ribbon != null)
                 {
                     Autodesk.Windows.RibbonControl ribbonContrl = Autodesk.Windows.ComponentManager.Ribbon;
-                    // A tab whose key was never registered is null here.
                     bool bRightTab = ribbonContrl.Tabs.Contains(tab);
                     if (!bRightTab)
                     {

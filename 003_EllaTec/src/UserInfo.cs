@@ -339,10 +339,10 @@ namespace EllaTec
         [DllImport("user32.dll", EntryPoint = "CallWindowProc")]
         private static extern IntPtr CallWindowProc(IntPtr lpPrevWndFunc, IntPtr hWnd, int msg, IntPtr wparam, IntPtr lparam);
 
-        [DllImport("user32.dll", EntryPoint = "SetWindowLong", CharSet = CharSet.Auto)]
+        [DllImport("user32.dll", EntryPoint = "SetWindowLongPtr", CharSet = CharSet.Auto)]
         private static extern IntPtr ChangeWindowdProc(IntPtr hWnd, int nIndex, WNDPROC dwNewLong);
 
-        [DllImport("user32.dll", EntryPoint = "GetWindowLong", CharSet = CharSet.Auto)]
+        [DllImport("user32.dll", EntryPoint = "GetWindowLongPtr", CharSet = CharSet.Auto)]
         private static extern IntPtr GetWindowLong(IntPtr hWnd, int nIndex);
 
 

@@ -85,15 +85,17 @@ namespace Autodesk.Civil.DatabaseServices
         public double EndingStation { get { return StartingStation + m_polyline.Length; } }
 
         /// <summary>
-        /// The alignment's path as a polyline of its drawing, added to it on the first call.
+        /// A new polyline along the alignment's path, added to its drawing on every call, as the host does.
         /// </summary>
         public ObjectId GetPolyline()
         {
-            if (null == m_polyline.Database)
+            Polyline polyline = new Polyline { Normal = m_polyline.Normal };
+            for (int i = 0; i < m_polyline.NumberOfVertices; i++)
             {
-                Database.AddDBObject(m_polyline);
+                Point3d pt = m_polyline.GetPoint3dAt(i);
+                polyline.AddVertexAt(i, new Point2d(pt.X, pt.Y), m_polyline.GetBulgeAt(i), 0, 0);
             }
-            return m_polyline.ObjectId;
+            return Database.AddDBObject(polyline);
         }
         public ObjectIdCollection GetAlignmentLabelGroupIds() { return OwnedObjects.GetIds<LabelGroup>(this, label => label.m_featureId); }
     }

@@ -35,11 +35,12 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public Database Database { get; internal set; }
         // Closing a wrapper leaves the object in its drawing.
         public void Dispose() { }
+        public void Erase() { Database.m_listObjects.Remove(this); }
     }
 
-    public class Database : IDisposable
+    public class Database
     {
-        private readonly List<DBObject> m_listObjects = new List<DBObject>();
+        internal readonly List<DBObject> m_listObjects = new List<DBObject>();
 
         public Database(bool buildDefaultDrawing, bool noDocument)
         {
@@ -77,9 +78,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
             ids.AddRange(m_listObjects.Where(match).Select(obj => obj.ObjectId));
             return ids;
         }
-
-        // The drawing stays open: the host owns it, not the caller that disposes it.
-        public void Dispose() { }
     }
 
     public static class HostApplicationServices
@@ -144,7 +142,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public Color Color { get; set; }
         public EntityColor EntityColor { get { return Color.EntityColor; } }
         public ObjectId MaterialId { get; set; }
-        public Material Material { get { return MaterialId.m_obj as Material; } }
+        public string Material { get; set; }
 
         public ObjectId LayerId
         {
