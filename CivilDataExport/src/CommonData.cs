@@ -26,7 +26,7 @@ namespace CivilDataExport
         /// Copies values rather than the reference and returns this for chaining; a null pt throws
         /// NullReferenceException.
         /// </summary>
-        public STPoint op_Assign(STPoint pt)
+        public STPoint Assign(STPoint pt)
         {
             m_dbX = pt.m_dbX;
             m_dbY = pt.m_dbY;
@@ -40,8 +40,7 @@ namespace CivilDataExport
         /// </summary>
         public double VectorLength()
         {
-            double fLength = Math.Sqrt(m_dbX * m_dbX + m_dbY * m_dbY + m_dbZ * m_dbZ);
-            return fLength;
+            return Math.Sqrt(m_dbX * m_dbX + m_dbY * m_dbY + m_dbZ * m_dbZ);
         }
     }
 
@@ -144,8 +143,7 @@ namespace CivilDataExport
             m_Normal = normal;
         }
 
-        [System.Runtime.ExceptionServices.HandleProcessCorruptedStateExceptions]
-        protected virtual void Dispose([System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool bReleaseAll)
+        protected virtual void Dispose(bool bReleaseAll)
         {
             if (bReleaseAll)
             {
@@ -216,8 +214,6 @@ namespace CivilDataExport
         /// </summary>
         public CLine()
         {
-            m_listPts = null;
-            m_listBulges = null;
             m_bClosedFlag = false;
             m_Normal = null;
             m_listPts = new List<STPoint>();
@@ -258,8 +254,7 @@ namespace CivilDataExport
                 this.m_listBulges = null;
             }
         }
-        [System.Runtime.ExceptionServices.HandleProcessCorruptedStateExceptions]
-        protected virtual void Dispose([System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool bReleaseAll)
+        protected virtual void Dispose(bool bReleaseAll)
         {
             if (bReleaseAll)
             {
@@ -432,7 +427,6 @@ namespace CivilDataExport
         /// <summary>
         /// 是否存在裁剪
         /// </summary>
-        [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
         public bool IsExistCut()
         {
             // A face counts as cut when any of its indices is negative; an empty face list gives
@@ -451,11 +445,10 @@ namespace CivilDataExport
         /// <summary>
         /// 是否有数据
         /// </summary>
-        [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
         public bool IsHasGeo()
         {
             // Texts alone are enough to report data, even with no faces or lines.
-            return this.m_listFace.Count != 0 || this.m_listLines.Count != 0 || (this.m_listSegments.Count != 0 || this.m_listTexts.Count != 0);
+            return this.m_listFace.Count != 0 || this.m_listLines.Count != 0 || this.m_listSegments.Count != 0 || this.m_listTexts.Count != 0;
         }
 
         /// <summary>
@@ -463,13 +456,11 @@ namespace CivilDataExport
         /// </summary>
         /// <param name="ptMin">该对象Box最小值</param>
         /// <param name="ptMax">该对象Box最大值</param>
-        [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
         public bool GetBoundingBox(STPoint ptMin, STPoint ptMax)
         {
             // Only face points count; lines, segments and texts never widen the box. With face
             // points (1,5,0) and (3,2,4) the result is min (1,2,0) and max (3,5,4). Both arguments
             // must be caller-created instances, since they are written in place.
-            STPoint point;
             IList<STPoint> pts;
             bool bSetValue = false;
             // No faces returns false before touching ptMin and ptMax, leaving them as the caller
@@ -492,10 +483,8 @@ namespace CivilDataExport
 
                 if (pts.Count == 0)
                     continue;
-                foreach (STPoint currentPt in pts)
+                foreach (STPoint point in pts)
                 {
-                    point = currentPt;
-
                     bSetValue = true;
 
                     ptMin.m_dbX = Math.Min(ptMin.m_dbX, point.m_dbX);
@@ -514,8 +503,7 @@ namespace CivilDataExport
         /// <summary>
         /// 释放资源
         /// </summary>
-        [System.Runtime.ExceptionServices.HandleProcessCorruptedStateExceptions]
-        protected virtual void Dispose([System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool bReleaseAll)
+        protected virtual void Dispose(bool bReleaseAll)
         {
             if (bReleaseAll)
             {
@@ -549,7 +537,7 @@ namespace CivilDataExport
         }
 
         /// <summary>
-        /// op_Assign copies coordinates, so later changes to the argument points do not reach this
+        /// Assign copies coordinates, so later changes to the argument points do not reach this
         /// coordinate system. Readonly fields may be reassigned here because this is a constructor.
         /// </summary>
         public STCoordSys(STPoint Origin, STPoint AxisX, STPoint AxisY, STPoint AxisZ)
@@ -558,10 +546,10 @@ namespace CivilDataExport
             m_AxisX = new STPoint();
             m_AxisY = new STPoint();
             m_AxisZ = new STPoint();
-            m_Origin.op_Assign(Origin);
-            m_AxisX.op_Assign(AxisX);
-            m_AxisY.op_Assign(AxisY);
-            m_AxisZ.op_Assign(AxisZ);
+            m_Origin.Assign(Origin);
+            m_AxisX.Assign(AxisX);
+            m_AxisY.Assign(AxisY);
+            m_AxisZ.Assign(AxisZ);
             m_bIsExist = true;
         }
 
@@ -575,43 +563,39 @@ namespace CivilDataExport
             m_AxisX = new STPoint();
             m_AxisY = new STPoint();
             m_AxisZ = new STPoint();
-            m_Origin.op_Assign(Origin);
-            m_AxisX.op_Assign(AxisX);
-            m_AxisY.op_Assign(AxisY);
+            m_Origin.Assign(Origin);
+            m_AxisX.Assign(AxisX);
+            m_AxisY.Assign(AxisY);
 
             m_bIsExist = false;
         }
         //设置点
         public  void SetOrigin(double dbX, double dbY, double dbZ)
         {
-            STPoint stPoint = this.m_Origin;
-            stPoint.m_dbX = dbX;
-            stPoint.m_dbY = dbY;
-            stPoint.m_dbZ = dbZ;
+            m_Origin.m_dbX = dbX;
+            m_Origin.m_dbY = dbY;
+            m_Origin.m_dbZ = dbZ;
         }
         //设置X轴
         public void SetAxisX(double dbX, double dbY, double dbZ)
         {
-            STPoint stPoint = this.m_AxisX;
-            stPoint.m_dbX = dbX;
-            stPoint.m_dbY = dbY;
-            stPoint.m_dbZ = dbZ;
+            m_AxisX.m_dbX = dbX;
+            m_AxisX.m_dbY = dbY;
+            m_AxisX.m_dbZ = dbZ;
         }
         //设置Y轴
         public void SetAxisY(double dbX, double dbY, double dbZ)
         {
-            STPoint stPoint = this.m_AxisY;
-            stPoint.m_dbX = dbX;
-            stPoint.m_dbY = dbY;
-            stPoint.m_dbZ = dbZ;
+            m_AxisY.m_dbX = dbX;
+            m_AxisY.m_dbY = dbY;
+            m_AxisY.m_dbZ = dbZ;
         }
         //设置Z轴
         public void SetAxisZ(double dbX, double dbY, double dbZ)
         {
-            STPoint stPoint = this.m_AxisZ;
-            stPoint.m_dbX = dbX;
-            stPoint.m_dbY = dbY;
-            stPoint.m_dbZ = dbZ;
+            m_AxisZ.m_dbX = dbX;
+            m_AxisZ.m_dbY = dbY;
+            m_AxisZ.m_dbZ = dbZ;
         }
     }
 }
