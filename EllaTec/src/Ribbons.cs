@@ -35,7 +35,7 @@ namespace EllaTec
                 // the command handlers attached.
                 AddReactor();
 
-                string stemp = Assembly.GetExecutingAssembly().Location.ToString();
+                string stemp = Assembly.GetExecutingAssembly().Location;
                 stemp = stemp.Remove(stemp.LastIndexOf("\\"));
                 stemp += "\\Ribbon.xml";
 
@@ -66,7 +66,7 @@ namespace EllaTec
 
                 BitmapImage rbt = new BitmapImage();
                 rbt.BeginInit();
-                string sImagePath = Assembly.GetExecutingAssembly().Location.ToString();
+                string sImagePath = Assembly.GetExecutingAssembly().Location;
                 sImagePath = sImagePath.Remove(sImagePath.LastIndexOf("\\"));
                 sImagePath += childNode.Attributes["uri"].Value;
                 Uri uri = new Uri(sImagePath, UriKind.Absolute);
@@ -76,7 +76,7 @@ namespace EllaTec
                 {
                     MessageBox.Show("图片路径不存在");
                 }
-                rbt.UriSource = new Uri(sImagePath, UriKind.Absolute);
+                rbt.UriSource = uri;
                 rbt.EndInit();
                 // ResourceDictionary.Add throws on a duplicate key, which aborts Init through its
                 // catch.
@@ -100,9 +100,8 @@ namespace EllaTec
                 switch (childItem.Name)
                 {
                     case "rowpanel":
-                        item = new Autodesk.Windows.RibbonRowPanel();
-                        Autodesk.Windows.RibbonRowPanel rowitem =
-                            item as Autodesk.Windows.RibbonRowPanel;
+                        Autodesk.Windows.RibbonRowPanel rowitem = new Autodesk.Windows.RibbonRowPanel();
+                        item = rowitem;
                         XmlNodeList list = childItem.ChildNodes;
                         AddRibbonItem(list, rowitem.Items);
                         break;
@@ -115,9 +114,8 @@ namespace EllaTec
                         break;
                         
                     case "splitbutton":
-                        item = new Autodesk.Windows.RibbonSplitButton(); 
-                        Autodesk.Windows.RibbonSplitButton splitButton = 
-                            item as Autodesk.Windows.RibbonSplitButton;
+                        Autodesk.Windows.RibbonSplitButton splitButton = new Autodesk.Windows.RibbonSplitButton();
+                        item = splitButton;
                         splitButton.Text = childItem.Attributes["Text"].Value;
                         splitButton.IsSplit = childItem.Attributes["IsSplit"].Value == "true";
                         splitButton.ShowText = childItem.Attributes["ShowText"].Value == "true";
@@ -143,9 +141,8 @@ namespace EllaTec
                         break;
                         
                     case "button":
-                        item = new Autodesk.Windows.RibbonButton(); 
-                        Autodesk.Windows.RibbonButton button = 
-                            item as Autodesk.Windows.RibbonButton;
+                        Autodesk.Windows.RibbonButton button = new Autodesk.Windows.RibbonButton();
+                        item = button;
                         button.Id = childItem.Attributes["Id"].Value;
                         button.Name =  childItem.Attributes["Name"].Value;
                         button.Text =  childItem.Attributes["Text"].Value;
@@ -307,11 +304,11 @@ namespace EllaTec
                 // A tab whose key was never registered is null and is not added.
                 if (tab != null && Autodesk.Windows.ComponentManager.Ribbon != null)
                 {
-                    Autodesk.Windows.RibbonControl ribbonContrl = Autodesk.Windows.ComponentManager.Ribbon;
-                    bool bRightTab = ribbonContrl.Tabs.Contains(tab);
+                    Autodesk.Windows.RibbonControl ribbonControl = Autodesk.Windows.ComponentManager.Ribbon;
+                    bool bRightTab = ribbonControl.Tabs.Contains(tab);
                     if (!bRightTab)
                     {
-                        ribbonContrl.Tabs.Add(tab);
+                        ribbonControl.Tabs.Add(tab);
                     }
                 }
                 
@@ -320,12 +317,12 @@ namespace EllaTec
         }
         public void DeleteRibbon()
         {
-            Autodesk.Windows.RibbonControl ribbonContrl = Autodesk.Windows.ComponentManager.Ribbon;
+            Autodesk.Windows.RibbonControl ribbonControl = Autodesk.Windows.ComponentManager.Ribbon;
             foreach (string sTab in g_tabs)
             {
                 Autodesk.Windows.RibbonTab tab = m_resourceDictionary[sTab] as Autodesk.Windows.RibbonTab;
                 // No null check: this throws if the ribbon control has not been created.
-                ribbonContrl.Tabs.Remove(tab);
+                ribbonControl.Tabs.Remove(tab);
             }
         }
 
@@ -347,23 +344,23 @@ namespace EllaTec
                         Autodesk.Windows.RibbonButton btn = panel.FindItem("ID_Login", true) as Autodesk.Windows.RibbonButton;
                         if (btn != null)
                         {
-                            string szMenuLable = null;
+                            string szMenuLabel = null;
 
                             string szTooltip = null;
                             if (string.IsNullOrEmpty(sUserName))
                             {
-                                szMenuLable = "未登录";
+                                szMenuLabel = "未登录";
                                 szTooltip = "未登录";
                             }
                             else
                             {
-                                szMenuLable = "已登录";
+                                szMenuLabel = "已登录";
 
                                 // The tooltip title shows the user name on a second line.
                                 szTooltip = ("已登录" + "\r\n" + sUserName);
                             }
 
-                            btn.Text = szMenuLable;
+                            btn.Text = szMenuLabel;
                             // The login button must have been given a tooltip in the XML, or this
                             // dereference fails.
                             Autodesk.Windows.RibbonToolTip ribbontip = btn.ToolTip as Autodesk.Windows.RibbonToolTip;

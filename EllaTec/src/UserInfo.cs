@@ -54,8 +54,8 @@ namespace EllaTec
             m_pNewProc = new WNDPROC(HideWndProc);
             // The previous window procedure is saved first, because HideWndProc forwards every
             // message to it.
-            m_funOldProc = GetWindowLong(hHostWnd, GWL_WNDPROC);
-            ChangeWindowdProc(hHostWnd, GWL_WNDPROC, m_pNewProc);
+            m_funOldProc = GetWindowLongPtr(hHostWnd, GWL_WNDPROC);
+            SetWindowLongPtr(hHostWnd, GWL_WNDPROC, m_pNewProc);
             // User info starts empty, with an unknown type, until the first change message
             // arrives.
             m_UserInfo = new Lb_UserInfo();
@@ -112,7 +112,7 @@ namespace EllaTec
         {
 
             //打开安装目录下的指引文件
-            string path = Assembly.GetExecutingAssembly().Location.ToString();
+            string path = Assembly.GetExecutingAssembly().Location;
             int iPos = path.LastIndexOf("\\");
             if (iPos != -1)
             {
@@ -166,8 +166,7 @@ namespace EllaTec
             {
                 return;
             }
-            Int64 windowsInt = lparam.ToInt64();
-            int strSize = (int)windowsInt;
+            int strSize = (int)lparam.ToInt64();
             if (strSize <= 0)
             {
                 return;
@@ -267,7 +266,7 @@ namespace EllaTec
             {
                 // The comparison ignores case, so "TRUE" also counts as true. Any other value
                 // counts as false.
-                m_UserInfo.bOnlineService = (string.Compare(strValue, TRUE_STR, true) == 0 ? true : false);
+                m_UserInfo.bOnlineService = string.Compare(strValue, TRUE_STR, true) == 0;
             }
 
             // 获取账户上个人服务相关信息
@@ -340,10 +339,10 @@ namespace EllaTec
         private static extern IntPtr CallWindowProc(IntPtr lpPrevWndFunc, IntPtr hWnd, int msg, IntPtr wparam, IntPtr lparam);
 
         [DllImport("user32.dll", EntryPoint = "SetWindowLongPtr", CharSet = CharSet.Auto)]
-        private static extern IntPtr ChangeWindowdProc(IntPtr hWnd, int nIndex, WNDPROC dwNewLong);
+        private static extern IntPtr SetWindowLongPtr(IntPtr hWnd, int nIndex, WNDPROC dwNewLong);
 
         [DllImport("user32.dll", EntryPoint = "GetWindowLongPtr", CharSet = CharSet.Auto)]
-        private static extern IntPtr GetWindowLong(IntPtr hWnd, int nIndex);
+        private static extern IntPtr GetWindowLongPtr(IntPtr hWnd, int nIndex);
 
 
         //检查应用程序更新
