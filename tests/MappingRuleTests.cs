@@ -33,7 +33,7 @@ namespace Tests
         private CComponentElement Map(DBObject obj, bool bMapped)
         {
             CComponentElement element = new CComponentElement();
-            Assert.Equal(bMapped, MappingCompFactory.GetInstance().GetMappingtCompMethod(obj).MappingComp(ref element, m_trans, m_sFolder));
+            Assert.Equal(bMapped, MappingCompFactory.GetInstance().GetMappingCompMethod(obj).MappingComp(ref element, m_trans, m_sFolder));
             return element;
         }
 

@@ -126,10 +126,9 @@ namespace EllaTec
             {
                 stProj.m_sModelName = "Civil Project";
             }
-            // Project info is keyed by number: 0 holds the model name and 10 the drawing
-            // fingerprint GUID.
-            stProj.AddProjInfo(0, stProj.m_sModelName);
-            stProj.AddProjInfo(10, stProj.m_sProjGuid);
+            // Project info is keyed by EProjInfo: the model name and the drawing fingerprint GUID.
+            stProj.AddProjInfo((int)EProjInfo.ENUM_PROJ_NAME, stProj.m_sModelName);
+            stProj.AddProjInfo((int)EProjInfo.ENUM_GUID, stProj.m_sProjGuid);
             Export.Init(stProj);
         }
         /// <summary>
@@ -179,7 +178,7 @@ namespace EllaTec
                     // CompBegin is called for every object, but CompEnd only when a mapping exists
                     // and succeeds, so the calls are unbalanced for unmapped or failed objects.
                     Export.CompBegin();
-                    IMappingComp mappingComp = MappingCompFactory.GetInstance().GetMappingtCompMethod(item);
+                    IMappingComp mappingComp = MappingCompFactory.GetInstance().GetMappingCompMethod(item);
                     if (null != mappingComp)
                     {
                         CComponentElement element = new CComponentElement();
@@ -322,38 +321,33 @@ namespace EllaTec
                 element.m_bypeGreen = ent.Color.ColorValue.G;
                 element.m_bypeBlue = ent.Color.ColorValue.B;
 
-                string material = ent.Material;
+                Autodesk.AutoCAD.DatabaseServices.Material material = m_trans.GetObject(ent.MaterialId, Autodesk.AutoCAD.DatabaseServices.OpenMode.ForRead) as Autodesk.AutoCAD.DatabaseServices.Material;
 
-                DBObject material_ = m_trans.GetObject(ent.MaterialId, Autodesk.AutoCAD.DatabaseServices.OpenMode.ForRead);
-
-                Autodesk.AutoCAD.DatabaseServices.Material material1 = material_ as Autodesk.AutoCAD.DatabaseServices.Material;
-
-                if (null != material1)
+                if (null != material)
                 {
-                    ImageFileTexture tt = material1.Bump.Texture as ImageFileTexture;
-                    if (null != tt)
+                    ImageFileTexture bumpTexture = material.Bump.Texture as ImageFileTexture;
+                    if (null != bumpTexture)
                     {
-                        Export.LogOut(tt.SourceFileName,false);
+                        Export.LogOut(bumpTexture.SourceFileName,false);
                     }
-                    MaterialDiffuseComponent com = material1.Diffuse;
-                    ImageFileTexture tt1 = com.Map.Texture as ImageFileTexture;
-                    if(null != tt1)
+                    ImageFileTexture diffuseTexture = material.Diffuse.Map.Texture as ImageFileTexture;
+                    if(null != diffuseTexture)
                     {
-                        Export.LogOut(tt1.SourceFileName,false);
+                        Export.LogOut(diffuseTexture.SourceFileName,false);
                     }
 
                     
-                    Export.LogOut(material1.Diffuse.Color.Color.Blue + "  " + material1.Diffuse.Color.Color.Red + "  " + material1.Diffuse.Color.Color.Green,false);
-                    ImageFileTexture tt2 = material1.NormalMap.Map.Texture as ImageFileTexture;
-                    if (null != tt2)
+                    Export.LogOut(material.Diffuse.Color.Color.Blue + "  " + material.Diffuse.Color.Color.Red + "  " + material.Diffuse.Color.Color.Green,false);
+                    ImageFileTexture normalTexture = material.NormalMap.Map.Texture as ImageFileTexture;
+                    if (null != normalTexture)
                     {
-                        Export.LogOut(tt2.SourceFileName,false);
+                        Export.LogOut(normalTexture.SourceFileName,false);
                     }
 
-                    ImageFileTexture tt3 = material1.Refraction.Map.Texture as ImageFileTexture;
-                    if (null != tt3)
+                    ImageFileTexture refractionTexture = material.Refraction.Map.Texture as ImageFileTexture;
+                    if (null != refractionTexture)
                     {
-                        Export. LogOut(tt3.SourceFileName,false);
+                        Export.LogOut(refractionTexture.SourceFileName,false);
 
                     }
                 }
@@ -394,9 +388,9 @@ namespace EllaTec
                 {
 
                     CivilDataExport.CFace face = new CivilDataExport.CFace();
-                    foreach (Autodesk.AutoCAD.BoundaryRepresentation.Face item2 in brep.Faces)
+                    foreach (Autodesk.AutoCAD.BoundaryRepresentation.Face brepFace in brep.Faces)
                     {
-                        foreach (BoundaryLoop loop in item2.Loops)
+                        foreach (BoundaryLoop loop in brepFace.Loops)
                         {
                             // All loops share one point list, so each loop's indices are offset by
                             // the points already added; every loop is written as its count

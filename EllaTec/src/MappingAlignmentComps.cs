@@ -149,7 +149,7 @@ namespace EllaTec
             }
         }
 
-		public static List<ObjectId> convertObjectIdCollectionToList(ObjectIdCollection objIdCollection)
+		public static List<ObjectId> ConvertObjectIdCollectionToList(ObjectIdCollection objIdCollection)
         {
             List<ObjectId> objectIdList = new List<ObjectId>();
 
@@ -173,21 +173,21 @@ namespace EllaTec
             element.m_sXiaoType = "路线";
             element.m_sCompType = "路线";//构件类型
 
-            // Fixed height of 3 × 1000, the same as the floor height of 3000.
-            element.m_dTopLevel = 1000.0  * 3;
+            // Fixed height of 3 metres in millimetres, the same as the floor height of 3000.
+            element.m_dTopLevel = CommonTools.MILLIMETER_PER_METER * 3;
             element.m_dBottomLevel = 0;
 
-            Autodesk.AutoCAD.DatabaseServices.Entity ent1 = item as Autodesk.AutoCAD.DatabaseServices.Entity;
-            if (null != ent1)
+            Autodesk.AutoCAD.DatabaseServices.Entity entity = item as Autodesk.AutoCAD.DatabaseServices.Entity;
+            if (null != entity)
             {
                 // The layer name is used for both the name and the subtype, but a Civil entity's
                 // name overrides the component name further down.
-                element.m_sXiaoType = ent1.Layer;
-                element.m_sCompName = ent1.Layer;
-                Autodesk.AutoCAD.Colors.Color color1 = MappingTools.GetEntityColor(ent1, m_trans);
-                element.m_bypeRed = color1.ColorValue.R;
-                element.m_bypeGreen = color1.ColorValue.G;
-                element.m_bypeBlue = color1.ColorValue.B;
+                element.m_sXiaoType = entity.Layer;
+                element.m_sCompName = entity.Layer;
+                Autodesk.AutoCAD.Colors.Color color = MappingTools.GetEntityColor(entity, m_trans);
+                element.m_bypeRed = color.ColorValue.R;
+                element.m_bypeGreen = color.ColorValue.G;
+                element.m_bypeBlue = color.ColorValue.B;
             }
             Alignment alignment = m_dbObj as Alignment;
 
@@ -229,10 +229,10 @@ namespace EllaTec
                 element.AddAttribute("终止桩号", sEndPos, "桩号范围", "米", false);//构件桩号范围
             }
 
-            Autodesk.Civil.DatabaseServices.Entity ent = item as Autodesk.Civil.DatabaseServices.Entity;
-            if (null != ent)
+            Autodesk.Civil.DatabaseServices.Entity civilEntity = item as Autodesk.Civil.DatabaseServices.Entity;
+            if (null != civilEntity)
             {
-                element.m_sCompName = ent.Name;
+                element.m_sCompName = civilEntity.Name;
             }
 
 

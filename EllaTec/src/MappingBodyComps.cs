@@ -60,7 +60,7 @@ namespace EllaTec
 			// convert to element
 			CFace face = new CFace();
 			MeshFaceterData fd = new MeshFaceterData();
-			fd.FaceterMeshType = (short)0;
+			fd.FaceterMeshType = 0;
 			MeshDataCollection md = SubDMesh.GetObjectMesh(surface, fd);
 			foreach (Point3d pt in md.VertexArray)
 			{

@@ -9,7 +9,7 @@ namespace EllaTec
     /// </summary>
     class MappingCompFactory
     {
-		#region 成员函数
+		#region 成员变量
 		private static MappingCompFactory m_clsFactory = null;
 		private Dictionary<EMappingType, IMappingComp> m_dicMappingMethod;
 		#endregion
@@ -39,7 +39,7 @@ namespace EllaTec
 		/// </summary>
 		/// <param name="dbobj"></param>
 		/// <returns></returns>
-		public IMappingComp GetMappingtCompMethod(DBObject dbobj)
+		public IMappingComp GetMappingCompMethod(DBObject dbobj)
 		{
 			// The table is filled only on the first call; later calls reuse the same converter
 			// objects.

@@ -41,7 +41,7 @@ namespace EllaTec
 				// convert to element
 				CFace face = new CFace();
 				MeshFaceterData fd = new MeshFaceterData();
-				fd.FaceterMeshType = (short)0;
+				fd.FaceterMeshType = 0;
 				MeshDataCollection md = SubDMesh.GetObjectMesh(m_dbObj, fd);
 				foreach (Point3d pt in md.VertexArray)
 				{

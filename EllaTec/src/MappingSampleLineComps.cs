@@ -67,8 +67,7 @@ namespace EllaTec
 			ObjectIdCollection objIds = group.GetSampleLineIds();
             foreach (ObjectId id in objIds)
             {
-				DBObject objTmp = m_trans.GetObject(id, OpenMode.ForRead);
-				SampleLine sampleLine = objTmp as SampleLine;
+				SampleLine sampleLine = m_trans.GetObject(id, OpenMode.ForRead) as SampleLine;
 				// Starting at 1 pairs each vertex with the previous one, so a line with n vertices
 				// gives n - 1 segments and a single vertex gives none.
 				for (int i = 1; i < sampleLine.Vertices.Count; i++)
@@ -97,9 +96,8 @@ namespace EllaTec
 			ObjectIdCollection objIdCollection = group.GetAvailableSampleLineLabelGroupIds();
 			foreach (ObjectId id in objIdCollection)
 			{
-				DBObject objTmp = m_trans.GetObject(id, OpenMode.ForRead);
 				// Labels are fully exploded so the MText pieces inside nested blocks can be read.
-				List<DBObject> dbObjList = CommonTools.FullExplode(objTmp as Autodesk.AutoCAD.DatabaseServices.Entity);
+				List<DBObject> dbObjList = CommonTools.FullExplode(m_trans.GetObject(id, OpenMode.ForRead) as Autodesk.AutoCAD.DatabaseServices.Entity);
 				
 				for (int i=0;i< dbObjList.Count;i++)
 				{
@@ -136,7 +134,7 @@ namespace EllaTec
 			}
 		}
 		
-		public static List<ObjectId> convertObjectIdCollectionToList(ObjectIdCollection objIdCollection)
+		public static List<ObjectId> ConvertObjectIdCollectionToList(ObjectIdCollection objIdCollection)
         {
             List<ObjectId> objIdList = new List<ObjectId>();
 			foreach(ObjectId objId in objIdCollection)
@@ -163,10 +161,10 @@ namespace EllaTec
 				element.m_bypeBlue = color.ColorValue.B;
 			}
 			// For Civil entities the Civil name replaces the layer name as component name.
-			Autodesk.Civil.DatabaseServices.Entity item1 = item as Autodesk.Civil.DatabaseServices.Entity;
-			if (null != item1)
+			Autodesk.Civil.DatabaseServices.Entity civilEntity = item as Autodesk.Civil.DatabaseServices.Entity;
+			if (null != civilEntity)
 			{
-				element.m_sCompName = item1.Name;
+				element.m_sCompName = civilEntity.Name;
 			}
 		}
 		#endregion

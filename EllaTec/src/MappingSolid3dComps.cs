@@ -112,7 +112,7 @@ namespace EllaTec
 			}
 
 			MeshFaceterData fd = new MeshFaceterData();
-			fd.FaceterMeshType = (short)0;
+			fd.FaceterMeshType = 0;
 			MeshDataCollection md = SubDMesh.GetObjectMesh(solid3d, fd);
 
 			CFace face = new CFace();

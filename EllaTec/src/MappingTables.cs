@@ -50,7 +50,7 @@ namespace EllaTec
 			SortedDictionary<double, SortedDictionary<double, String>> dicYX = 
 				new SortedDictionary<double, SortedDictionary<double, String>>();
 
-			List<DBObject> subs = CommonTools.FullExplode(item); ;
+			List<DBObject> subs = CommonTools.FullExplode(item);
 			for (int i = 0; i < subs.Count;i++)
 			{
 				MText mt = subs[i] as MText;
@@ -100,9 +100,9 @@ namespace EllaTec
 				{
 					StringBuilder sb = new StringBuilder();
 					{
-						foreach (KeyValuePair<double, string> pair1 in pair.Value)
+						foreach (KeyValuePair<double, string> cell in pair.Value)
 						{
-							sb.Append(pair1.Value);
+							sb.Append(cell.Value);
 						}
 					}
 					sFile = sb.ToString();

@@ -142,7 +142,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public Color Color { get; set; }
         public EntityColor EntityColor { get { return Color.EntityColor; } }
         public ObjectId MaterialId { get; set; }
-        public string Material { get; set; }
 
         public ObjectId LayerId
         {
