@@ -37,8 +37,7 @@ namespace DalvoVex
                 }
                 if (null != m_Assembly)
                 {
-                    Type[] t = m_Assembly.GetTypes();
-                    foreach (Type type in t)
+                    foreach (Type type in m_Assembly.GetTypes())
                     {
                         // Only LBExternalApplication.LBAppEntry is used; a fresh instance is
                         // created per call, so Initialize and Terminate run on different objects.
